@@ -48,7 +48,7 @@ public class StairController : MonoBehaviour
 	public void Generate (bool empty = false, bool spawnPerfect = true)
 	{
 		Reset ();
-		if (GameController.instance.gameMode != GameController.GameMode.NORMAL)
+		if (GameController.instance.gameMode != GameController.GameMode.DEFAULT)
 		{
 			if (GameController.instance.stairsPassed + GameController.instance.stairs.Count >= GameController.instance.challengeCacheStairsCount)
 			{
@@ -253,7 +253,7 @@ public class StairController : MonoBehaviour
 			// Score and sound run in OnStart, so they fire when the delayed drop actually begins.
 			obj.transform.DOLocalMoveY(-1, 0.5f).SetDelay(delay).SetEase(spikeRemovalCurve).OnStart(() => 
 			                                                      {
-				if(GameController.instance.gameMode == GameController.GameMode.NORMAL)
+				if(GameController.instance.gameMode == GameController.GameMode.DEFAULT)
 				{
 					GameController.instance.score++;
 					Vector3 pos = obj.transform.position;

@@ -646,7 +646,7 @@ public class UIController : MonoBehaviour
             Storage.Save("vibration", Storage.vibration == 1 ? 0 : 1);
             GameController.instance.Vibrate();
         }
-        vibrationOff.SetActive(PlayerPrefs.GetInt("vibration", 1) == 1);
+        vibrationOff.SetActive(PlayerPrefs.GetInt("vibration", 1) == 0);
     }
 
     public void GameoverToMenu()

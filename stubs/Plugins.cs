@@ -1,0 +1,38 @@
+// Stand-ins for the native plug-ins and promo services, which can't be had here: the taptic plug-in
+// (the stand-in device has no taptic engine), the two cross-promo services (no promo shows) and
+// CustomNative (no app is installed, so links open on the web). Each writes what it is asked.
+using UnityEngine;
+
+namespace TapticPlugin
+{
+    public enum NotificationFeedback { Success, Error }
+
+    public static class TapticManager
+    {
+        public static bool IsSupport() => false;
+        public static void Notification(NotificationFeedback feedback) => Host.Say("taptic: " + feedback);
+    }
+}
+
+public static class KetchappPromo
+{
+    public static void RequestKetchappPromo() => Host.Say("promo: ketchapp promo asked for, none to show");
+    public static bool IsKetchappPromoShowing() => false;
+    public static void LockKetchappPromo() => Host.Say("promo: ketchapp promo locked");
+    public static void RemoveKetchappSquare() => Host.Say("promo: ketchapp square removed");
+}
+
+public static class TelbetorPromo
+{
+    public static void FetchTelbetorSquare() => Host.Say("promo: telbetor square asked for, none to show");
+    public static void RemoveTelbetorSquare() => Host.Say("promo: telbetor square removed");
+}
+
+public static class CustomNative
+{
+    public static bool CheckURLScheme(string scheme)
+    {
+        Host.Say("native: " + scheme + " is not installed");
+        return false;
+    }
+}
