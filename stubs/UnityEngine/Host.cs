@@ -114,6 +114,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The components of type T on active scene objects, in the order they were made.</summary>
+        public static IEnumerable<T> Active<T>() =>
+            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
+
         public static GameObject Find(string name) =>
             objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy) ?? objects.FirstOrDefault(o => o.name == name);
 

@@ -73,6 +73,14 @@ namespace UnityEngine
             return default;
         }
 
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (Component c in components)
+                if (c is T t) found.Add(t);
+            return found.ToArray();
+        }
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)
