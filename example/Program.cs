@@ -38,7 +38,8 @@ public static class Program
         }
     }
 
-    /// <summary>The active canvases, panels, buttons and texts, the ball, and the next stairs.</summary>
+    /// <summary>The active canvases, panels, buttons, icons and texts, the background, the ball, and
+    /// the next stairs.</summary>
     static void Show()
     {
         Canvas[] canvases = Host.Active<Canvas>().ToArray();
@@ -46,13 +47,16 @@ public static class Program
         Console.WriteLine("panels: " + string.Join(", ", canvases.SelectMany(c => c.transform.Cast<Transform>())
             .Where(t => t.gameObject.activeSelf && t.GetComponent<Selectable>() == null && t.GetComponent<Text>() == null).Select(t => t.name)));
         Console.WriteLine("buttons: " + string.Join(", ", Host.Active<Selectable>().Where(s => s.interactable).Select(s => s.name)));
+        Console.WriteLine("icons: " + string.Join(", ", Host.Active<Image>().Where(i => i.GetComponent<Selectable>() == null
+            && i.transform.parent != null && i.transform.parent.GetComponent<Selectable>() != null).Select(i => i.name)));
         foreach (var texts in Host.Active<Text>().Where(t => t.text != "").GroupBy(t => t.name))
             Console.WriteLine($"text {texts.Key}: " + string.Join(" | ", texts.Select(t => t.text.Replace("\n", " "))));
 
         GameController game = GameController.instance;
         if (game == null) return;
         PlayerController player = game.player;
-        Console.WriteLine("ball at " + player.transform.position + (player.GetComponent<MeshRenderer>().enabled ? "" : ", burst"));
+        Console.WriteLine("background " + player.cam.backgroundColor);
+        Console.WriteLine($"ball {player.GetComponent<MeshFilter>().sharedMesh.name} at " + player.transform.position + (player.GetComponent<MeshRenderer>().enabled ? "" : ", burst"));
         int first = game.stairs.IndexOf(game.stairToCheck);
         for (int i = first; i >= 0 && i < Math.Min(first + 4, game.stairs.Count); i++)
         {
