@@ -198,7 +198,7 @@ namespace UnityEngine
             foreach (var (from, to) in pairs)
                 for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized)
+                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly)
                             f.SetValue(to, Map(f.GetValue(from), map));
             copy.name = original.name + "(Clone)";
             foreach (GameObject go in made) go.inScene = true;
