@@ -86,7 +86,7 @@ namespace UnityEngine
             Time.frameCount++;
             MonoBehaviour[] scripts = behaviours.ToArray();
             foreach (MonoBehaviour mb in scripts)
-                if (!mb.started && mb.awoken && mb.gameObject.inScene && mb.isActiveAndEnabled)
+                if (!mb.started && mb.awoken && mb.isActiveAndEnabled)
                 {
                     mb.started = true;
                     Send(mb, "Start");
