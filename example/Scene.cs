@@ -235,13 +235,8 @@ public static class Scene
         return go;
     }
 
-    static GameObject Panel(string name, Transform parent, params Type[] components)
-    {
-        var types = new List<Type>(components) { typeof(RectTransform) };
-        GameObject go = new GameObject(name, types.ToArray());
-        go.transform.parent = parent;
-        return go;
-    }
+    static GameObject Panel(string name, Transform parent, params Type[] components) =>
+        Make(name, parent, new List<Type>(components) { typeof(RectTransform) }.ToArray());
 
     static GameObject Canvas(string name, params Type[] components)
     {

@@ -152,45 +152,37 @@ namespace DG.Tweening
 
         internal static void Clear() => tweens.Clear();
 
-        internal static Tween To(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration)
+        /// <summary>A tween that reads its start value with get when it starts, then applies the
+        /// start value and the eased progress each frame.</summary>
+        internal static Tween From<T>(object target, float duration, Func<T> get, Action<T, float> apply)
         {
-            Vector3 from = default;
-            return Add(target, duration, () => from = get(), e => set(from + (end - from) * e));
+            T from = default;
+            return Add(target, duration, () => from = get(), e => apply(from, e));
         }
 
-        internal static Tween To(object target, Func<float> get, Action<float> set, float end, float duration)
-        {
-            float from = 0;
-            return Add(target, duration, () => from = get(), e => set(from + (end - from) * e));
-        }
+        internal static Tween To(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration) =>
+            From(target, duration, get, (from, e) => set(from + (end - from) * e));
+        internal static Tween To(object target, Func<float> get, Action<float> set, float end, float duration) =>
+            From(target, duration, get, (from, e) => set(from + (end - from) * e));
+        internal static Tween To(object target, Func<Color> get, Action<Color> set, Color end, float duration) =>
+            From(target, duration, get, (from, e) => set(Color.Lerp(from, end, e)));
 
-        internal static Tween To(object target, Func<Color> get, Action<Color> set, Color end, float duration)
-        {
-            Color from = default;
-            return Add(target, duration, () => from = get(), e => set(Color.Lerp(from, end, e)));
-        }
-
-        internal static Tween Rotate(Transform t, bool local, Quaternion end, float duration)
-        {
-            Quaternion from = default;
-            return Add(t, duration, () => from = local ? t.localRotation : t.rotation, e =>
+        internal static Tween Rotate(Transform t, bool local, Quaternion end, float duration) =>
+            From(t, duration, () => local ? t.localRotation : t.rotation, (from, e) =>
             {
                 if (local) t.localRotation = Quaternion.Slerp(from, end, e);
                 else t.rotation = Quaternion.Slerp(from, end, e);
             });
-        }
 
         /// <summary>Swings vibrato half-waves that shrink to nothing; the backswing is scaled by
         /// elasticity.</summary>
         internal static Tween Punch(Transform t, Func<Vector3> get, Action<Vector3, Vector3> set, Vector3 punch, float duration, int vibrato, float elasticity)
         {
-            Vector3 from = default;
-            Tween tween = Add(t, duration, () => from = get(), e =>
+            return From(t, duration, get, (from, e) =>
             {
                 float f = Mathf.Sin(e * vibrato * Mathf.PI) * (1 - e);
                 set(from, punch * (f < 0 ? f * elasticity : f));
-            });
-            return tween.SetEase(Ease.Linear);
+            }).SetEase(Ease.Linear);
         }
 
         static readonly System.Random shakes = new System.Random(1);
@@ -198,12 +190,11 @@ namespace DG.Tweening
         /// <summary>A new random offset vibrato times over the duration, fading to nothing.</summary>
         internal static Tween Shake(object target, Transform t, Vector3 strength, float duration, int vibrato)
         {
-            Vector3 from = default;
             Vector3[] offsets = new Vector3[vibrato + 1];
             for (int i = 0; i < offsets.Length; i++)
                 offsets[i] = Vector3.Scale(strength, new Vector3((float)shakes.NextDouble() * 2 - 1, (float)shakes.NextDouble() * 2 - 1, (float)shakes.NextDouble() * 2 - 1));
-            Tween tween = Add(target, duration, () => from = t.localPosition, e => t.localPosition = from + offsets[(int)(e * vibrato)] * (1 - e));
-            return tween.SetEase(Ease.Linear);
+            return From(target, duration, () => t.localPosition, (from, e) => t.localPosition = from + offsets[(int)(e * vibrato)] * (1 - e))
+                .SetEase(Ease.Linear);
         }
     }
 
@@ -234,8 +225,7 @@ namespace DG.Tweening
         public static Tween DORotate(this Transform t, Vector3 end, float duration, RotateMode mode = RotateMode.Fast)
         {
             if (mode == RotateMode.Fast) return DOTween.Rotate(t, false, Quaternion.Euler(end), duration);
-            Quaternion from = default;
-            return DOTween.Add(t, duration, () => from = t.localRotation, e => t.localRotation = from * Quaternion.Euler(end * e));
+            return DOTween.From(t, duration, () => t.localRotation, (from, e) => t.localRotation = from * Quaternion.Euler(end * e));
         }
 
         /// <summary>Only unsnapped punches are asked for.</summary>
