@@ -194,6 +194,7 @@ public static class Scene
         stairController.spikeRemovalCurve = Linear();
         game.stairPrefab = Prefab(stair);
         game.spikePrefab = Prefab(Pickup("Spike", "Die", new Color(0.3f, 0.3f, 0.3f)));
+        game.spikePrefab.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
         game.rubyPrefab = Prefab(Pickup("Ruby", "Score", new Color(0.9f, 0.1f, 0.3f)));
 
         GameObject shopItem = Panel("ShopItem", null, typeof(Image), typeof(CustomButtonScript));

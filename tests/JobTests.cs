@@ -117,6 +117,15 @@ public class JobTests : Play
         Host.Frames(20);
         Assert.False(Game.playing);
         Assert.InRange(Game.player.transform.position.z, 5.5f, 6f);
+
+        // A spike of a later stair, where the ball passes its low point faster.
+        Scene.Load();
+        Launch();
+        Click("PlayButton");
+        Steer(600, spikeAt: 33);
+        Assert.False(Game.playing);
+        Assert.Equal(34, Game.stairsPassed);
+        Assert.InRange(Game.player.transform.position.z, -4.5f, 4.5f);
     }
 
     [Fact]
