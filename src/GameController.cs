@@ -411,6 +411,7 @@ public class GameController : MonoBehaviour {
     public void CollectRuby(GameObject ruby)
     {
         ruby.SetActive(false);
+        Storage.Save("rubies", Storage.GetInt("rubies") + 1);
         player.rubyParticles.transform.position = ruby.transform.position;
         player.rubyParticles.Emit(10);
     }

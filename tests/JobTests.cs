@@ -84,12 +84,15 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job04_PerfectsRaiseTheComboRepaintAndClearSpikes()
+    public void Job04_PerfectsRaiseTheComboRepaintAndClearSpikesAndRubies()
     {
         Launch();
         Click("PlayButton");
         int best = 0;
         Steer(200, () => best = System.Math.Max(best, Game.combo));
+        // Each ruby its perfects cleared played the collect sound and was added to the stored rubies.
+        Assert.Equal(5, Host.said.Count(l => l.StartsWith("sound COLLECT")));
+        Assert.Equal(5, PlayerPrefs.GetInt("rubies"));
         Assert.Equal(4, best);
         Assert.Contains(Host.said, l => l.StartsWith("sound COLOR_CHANGE pitch"));
         Assert.Contains("sound PERFECT pitch 1.6 volume 0.25", Host.said);
