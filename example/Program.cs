@@ -48,7 +48,7 @@ public static class Program
             .Where(t => t.gameObject.activeSelf && t.GetComponent<Selectable>() == null && t.GetComponent<Text>() == null).Select(t => t.name)));
         Console.WriteLine("buttons: " + string.Join(", ", Host.Active<Selectable>().Where(s => s.interactable).Select(s => s.name)));
         Console.WriteLine("icons: " + string.Join(", ", Host.Active<Image>().Where(i => i.GetComponent<Selectable>() == null
-            && i.transform.parent != null && i.transform.parent.GetComponent<Selectable>() != null).Select(i => i.name)));
+            && i.transform.parent != null && i.transform.parent.GetComponent<Selectable>() != null).Select(i => i.name + (i.sprite != null ? $" ({i.sprite.name})" : ""))));
         foreach (var texts in Host.Active<Text>().Where(t => t.text != "").GroupBy(t => t.name))
             Console.WriteLine($"text {texts.Key}: " + string.Join(" | ", texts.Select(t => t.text.Replace("\n", " "))));
 

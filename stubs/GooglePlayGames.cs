@@ -1,6 +1,6 @@
 // Stand-in for the Google Play Games plug-in, which can't be had here. Activate makes it the
-// platform that Social reaches: sign-in succeeds, each board keeps its best score, and the
-// leaderboard is written as a line. The types that IClientImpl.cs and the Com.Google.Android.Gms
+// platform that Social reaches: sign-in succeeds, unless the environment variable PLAY_GAMES_SIGNIN
+// is "refused", each board keeps its best score, and the leaderboard is written as a line. The types that IClientImpl.cs and the Com.Google.Android.Gms
 // interfaces in src/ name stay empty: nothing calls them.
 using System;
 using System.Collections.Generic;
@@ -26,9 +26,9 @@ namespace GooglePlayGames
 
         public void Authenticate(Action<bool> callback)
         {
-            signedIn = true;
-            Host.Say("play games: signed in");
-            callback(true);
+            signedIn = Environment.GetEnvironmentVariable("PLAY_GAMES_SIGNIN") != "refused";
+            Host.Say(signedIn ? "play games: signed in" : "play games: sign-in refused");
+            callback(signedIn);
         }
 
         public void ReportScore(long score, string board, Action<bool> callback)

@@ -1,6 +1,9 @@
 // Stand-ins for the native plug-ins and promo services, which can't be had here: the taptic plug-in
 // (the stand-in device has no taptic engine), the two cross-promo services (no promo shows) and
-// CustomNative (no app is installed, so links open on the web). Each writes what it is asked.
+// CustomNative (the apps installed are the schemes that the environment variable INSTALLED_APPS
+// lists, none unless it is set, so links open on the web). Each writes what it is asked.
+using System;
+using System.Linq;
 using UnityEngine;
 
 namespace TapticPlugin
@@ -32,7 +35,8 @@ public static class CustomNative
 {
     public static bool CheckURLScheme(string scheme)
     {
-        Host.Say("native: " + scheme + " is not installed");
-        return false;
+        bool installed = (Environment.GetEnvironmentVariable("INSTALLED_APPS") ?? "").Split(',', ' ').Contains(scheme);
+        Host.Say("native: " + scheme + (installed ? " is installed" : " is not installed"));
+        return installed;
     }
 }

@@ -355,14 +355,20 @@ public class JobTests : Play
     [Fact]
     public void Job15_TheLeaderboardOpensWhenSignedInElseSignInStarts()
     {
+        System.Environment.SetEnvironmentVariable("PLAY_GAMES_SIGNIN", "refused");
         Launch();
         DieOnFirstStair();
         Host.Frames(61);
         Click("LeaderboardButton");
-        Assert.True(Said("play games: leaderboard LEADERBOARD_ID_ANDROID 1"));
-        Social.Active = null;
+        Assert.Equal(2, Count("play games: sign-in refused"));
+        Assert.DoesNotContain(Host.said, l => l.StartsWith("play games: score") || l.StartsWith("play games: leaderboard"));
+
+        System.Environment.SetEnvironmentVariable("PLAY_GAMES_SIGNIN", null);
         Click("LeaderboardButton");
-        Assert.True(Said("social: no platform to sign in to"));
+        Assert.True(Said("play games: signed in"));
+        Assert.DoesNotContain(Host.said, l => l.StartsWith("play games: leaderboard"));
+        Click("LeaderboardButton");
+        Assert.True(Said("play games: leaderboard empty"));
     }
 
     [Fact]
@@ -375,6 +381,11 @@ public class JobTests : Play
         Click("SocialButton");
         string page = facebook ? "https://www.facebook.com/samplestudio" : "https://www.instagram.com/samplestudio";
         Assert.Contains(Host.said, l => l.Contains("startActivity") && l.Contains(page));
+
+        System.Environment.SetEnvironmentVariable("INSTALLED_APPS", "com.facebook.katana,com.instagram.android");
+        Click("SocialButton");
+        string app = facebook ? "fb://page/100000000000000" : "instagram://user?username=samplestudio";
+        Assert.Contains(Host.said, l => l.Contains("startActivity") && l.Contains(app));
     }
 
     [Fact]

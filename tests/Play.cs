@@ -13,6 +13,8 @@ public abstract class Play : IDisposable
     protected Play()
     {
         PlayerPrefs.DeleteAll();
+        Environment.SetEnvironmentVariable("PLAY_GAMES_SIGNIN", null);
+        Environment.SetEnvironmentVariable("INSTALLED_APPS", null);
         UnityEngine.Random.InitState(1);
         Scene.Load();
     }
