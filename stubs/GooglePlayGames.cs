@@ -1,7 +1,8 @@
 // Stand-in for the Google Play Games plug-in, which can't be had here. Activate makes it the
 // platform that Social reaches: sign-in succeeds, unless the environment variable PLAY_GAMES_SIGNIN
-// is "refused", each board keeps its best score, and the leaderboard is written as a line. The types that IClientImpl.cs and the Com.Google.Android.Gms
-// interfaces in src/ name stay empty: nothing calls them.
+// is "refused", each board keeps its best score, and the leaderboard is written as a line. The
+// types that IClientImpl.cs and the Com.Google.Android.Gms interfaces in src/ name stay empty:
+// nothing calls them.
 using System;
 using System.Collections.Generic;
 using System.Linq;

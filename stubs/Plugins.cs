@@ -1,7 +1,7 @@
 // Stand-ins for the native plug-ins and promo services, which can't be had here: the taptic plug-in
 // (the stand-in device has no taptic engine), the two cross-promo services (no promo shows) and
-// CustomNative (the apps installed are the schemes that the environment variable INSTALLED_APPS
-// lists, none unless it is set, so links open on the web). Each writes what it is asked.
+// CustomNative (an app is installed when the environment variable INSTALLED_APPS lists its scheme;
+// none is by default, so links open on the web). Each writes what it is asked.
 using System;
 using System.Linq;
 using UnityEngine;
