@@ -88,33 +88,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reaches the platform that a plug-in made active; with none, the user is signed out
-    /// and sign-in fails.</summary>
+    /// <summary>Reaches the platform that a plug-in made active (ScoresController activates Play
+    /// Games before its first call).</summary>
     public static class Social
     {
         public static ISocialPlatform Active { get; set; }
-        public static ILocalUser localUser => Active?.localUser ?? SignedOut.user;
-        public static void ReportScore(long score, string board, Action<bool> callback)
-        {
-            if (Active == null) callback(false);
-            else Active.ReportScore(score, board, callback);
-        }
-        public static void ShowLeaderboardUI()
-        {
-            if (Active == null) Host.Say("social: no leaderboard without a platform");
-            else Active.ShowLeaderboardUI();
-        }
-
-        class SignedOut : ILocalUser
-        {
-            internal static readonly SignedOut user = new SignedOut();
-            public bool authenticated => false;
-            public void Authenticate(Action<bool> callback)
-            {
-                Host.Say("social: no platform to sign in to");
-                callback(false);
-            }
-        }
+        public static ILocalUser localUser => Active.localUser;
+        public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
+        public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
     }
 
     /// <summary>The Java bridge: each object is the text of the Java expression that made it, and a
