@@ -42,11 +42,12 @@ public class PreloaderController : MonoBehaviour {
 				if (ketchappPromoLive) {
 					if (!KetchappPromo.IsKetchappPromoShowing ()) {
 						PROMO_READY = true;
+						timeElapsed++;
 					}		
 				}
 				else{
-					// Once the promo has shown, the timeout stops counting, so finishing then
-					// needs all three ready.
+					// While the promo shows, the timeout stops counting. It counts on once the
+					// promo has closed.
 					timeElapsed++;
 				}
 

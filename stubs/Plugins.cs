@@ -1,5 +1,5 @@
 // Stand-ins for the native plug-ins and promo services, which can't be had here: the taptic plug-in
-// (the stand-in device has no taptic engine), the two cross-promo services (no promo shows) and
+// (the stand-in device has no taptic engine), the two cross-promo services (no promo shows but one a test puts on screen) and
 // CustomNative (an app is installed when the environment variable INSTALLED_APPS lists its scheme;
 // none is by default, so links open on the web). Each writes what it is asked.
 using System;
@@ -19,8 +19,10 @@ namespace TapticPlugin
 
 public static class KetchappPromo
 {
+    /// <summary>Tests may set this to stand for a promo on screen. A new scene starts with none.</summary>
+    public static bool showing;
     public static void RequestKetchappPromo() => Host.Say("promo: ketchapp promo asked for, none to show");
-    public static bool IsKetchappPromoShowing() => false;
+    public static bool IsKetchappPromoShowing() => showing;
     public static void LockKetchappPromo() => Host.Say("promo: ketchapp promo locked");
     public static void RemoveKetchappSquare() => Host.Say("promo: ketchapp square removed");
 }

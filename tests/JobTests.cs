@@ -39,6 +39,16 @@ public class JobTests : Play
         Assert.Equal(52, Host.Find("ChallengesContainer").transform.childCount);
         Assert.True(Said("ads: started") && Said("ads: video fetched") && Said("play games: signed in"));
         Assert.True(Said("promo: ketchapp promo asked for, none to show"));
+
+        // A promo that shows and closes, with no video to fill, still lets the timeout end.
+        Scene.Load();
+        HZIncentivizedAd.videoFilled = false;
+        KetchappPromo.showing = true;
+        Host.Frames(130);
+        KetchappPromo.showing = false;
+        Host.Frames(400);
+        Assert.False(Shown("Preloader"));
+        Assert.True(Shown("Menu"));
     }
 
     [Fact]

@@ -48,6 +48,7 @@ namespace UnityEngine
             Input.EndFrame();
             DG.Tweening.DOTween.Clear();
             Heyzap.HeyzapAds.Reset();
+            KetchappPromo.showing = false;
             Social.Active = null;
         }
 
