@@ -538,8 +538,9 @@ public class UIController : MonoBehaviour
 
     public void ShowUIElement(GameObject obj, float delay = 0.0f)
     {
-        // The current scale becomes the target. If this is called mid-tween, the element settles
-        // at that smaller scale.
+        // Running tweens are completed first, so the full scale becomes the target even when this
+        // is called mid-tween.
+        DOTween.Kill(obj.transform, true);
         Vector3 initScale = obj.transform.localScale;
 
         obj.transform.localScale = Vector3.one * 0.01f;

@@ -261,6 +261,12 @@ public class JobTests : Play
         Click("Ball");
         Assert.False(Shown("Shop"));
         Assert.True(Shown("Menu"));
+
+        // Back from the shop before the menu has popped in, it still pops in to full size.
+        Click("ShopButton");
+        Click("ShopBackButton");
+        Host.Frames(90);
+        Assert.Equal(1, Host.Find("Logo").transform.localScale.x, 3);
     }
 
     [Fact]
