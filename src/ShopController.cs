@@ -368,7 +368,7 @@ public class ShopController : MonoBehaviour
 
     public bool ShouldVisitShop()
     {
-        // True only when some skin is locked and the player can afford one.
+        // True only when some skin that rubies buy is locked and the player can afford one.
         return HasAvailableLocked()  && Storage.GetInt("rubies") >= rubiesPerBall;
     }
 
@@ -376,7 +376,8 @@ public class ShopController : MonoBehaviour
     {
         foreach (GameObject item in balls)
         {
-            if (!Storage.GetBool(item.name))
+            // Challenge and social skins are not bought with rubies.
+            if (!Storage.GetBool(item.name) && !item.name.StartsWith("ChallengeBall") && !item.name.Equals("Facebook") && !item.name.Equals("Instagram"))
             {
                 return true;
             }
