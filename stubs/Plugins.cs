@@ -1,7 +1,8 @@
 // Stand-ins for the native plug-ins and promo services, which can't be had here: the taptic plug-in
-// (the stand-in device has no taptic engine), the two cross-promo services (no promo shows but one a test puts on screen) and
-// CustomNative (an app is installed when the environment variable INSTALLED_APPS lists its scheme;
-// none is by default, so links open on the web). Each writes what it is asked.
+// (the stand-in device has no taptic engine), the two cross-promo services (no promo shows but one a
+// test puts on screen) and CustomNative (an app is installed when the environment variable
+// INSTALLED_APPS lists its scheme; none is by default, so links open on the web). Each writes what it
+// is asked.
 using System;
 using System.Linq;
 using UnityEngine;
