@@ -134,19 +134,19 @@ public class ChallengesController : MonoBehaviour
             bool redeemedAnyBall = false;
             if (GetProgress() >= (1f / 3f) && !Storage.GetBool("ChallengeBall_1"))
             {
-                GameController.instance.UI.shopController.wonItem = (GameObject) GameController.instance.UI.shopController.GetItemPrefabById("ChallengeBall_1");
+                GameController.instance.UI.shopController.wonItem = GameController.instance.UI.shopController.GetItemPrefabById("ChallengeBall_1");
                 redeemedAnyBall = true;
                 Storage.Save(GameController.instance.UI.shopController.wonItem.name, true);
             }
             if (GetProgress() >= (2f / 3f) && !Storage.GetBool("ChallengeBall_2"))
             {
-                GameController.instance.UI.shopController.wonItem = (GameObject)GameController.instance.UI.shopController.GetItemPrefabById("ChallengeBall_2");
+                GameController.instance.UI.shopController.wonItem = GameController.instance.UI.shopController.GetItemPrefabById("ChallengeBall_2");
                 redeemedAnyBall = true;
                 Storage.Save(GameController.instance.UI.shopController.wonItem.name, true);
             }
             if (GetProgress() >= 1f && !Storage.GetBool("ChallengeBall_3"))
             {
-                GameController.instance.UI.shopController.wonItem = (GameObject)GameController.instance.UI.shopController.GetItemPrefabById("ChallengeBall_3");
+                GameController.instance.UI.shopController.wonItem = GameController.instance.UI.shopController.GetItemPrefabById("ChallengeBall_3");
                 redeemedAnyBall = true;
                 Storage.Save(GameController.instance.UI.shopController.wonItem.name, true);
             }

@@ -95,7 +95,7 @@ public class PlayerController : MonoBehaviour {
 	/// </summary>
 	public void AdjustFOV(){
 		float desiredRatioA = 9f / 16f;
-		float currentRatio = ((float)Screen.width / (float)Screen.height);
+		float currentRatio = ((float)Screen.width / Screen.height);
 
 		if (currentRatio < desiredRatioA) {
 			float camFOV = designFOV;
@@ -147,12 +147,12 @@ public class PlayerController : MonoBehaviour {
 			scoreFieldTextRenderer.material.color = defaultScoreTextColor;
 			scoreFieldTextRenderer.material.DOFade (0, 0.2f).SetDelay (0.3f).SetEase (Ease.OutSine);
 			if (score > 1) {
-				scoreFieldText.DOPunchRotation (new Vector3 ((float)0, 0, score == 3 ? 20f : 10f), 0.5f, 10, 1f);
+				scoreFieldText.DOPunchRotation (new Vector3 (0, 0, score == 3 ? 20f : 10f), 0.5f, 10, 1f);
 			}
 			if (score > 2) {
 				// With any score above 2 the cap applies: 0.5 + 3 × 0.05 = 0.65, capped to 0.6,
 				// which gives a scale of 1.3.
-				float scale = Mathf.Min (0.5f + (float)score * 0.05f, 0.6f);
+				float scale = Mathf.Min (0.5f + score * 0.05f, 0.6f);
 				scoreFieldText.localScale = Vector3.one * (1 + scale / 2);
 				scoreFieldText.DOPunchScale (Vector3.one * 0.5f, 0.5f, 10, 1f);
 			} else {
@@ -185,7 +185,7 @@ public class PlayerController : MonoBehaviour {
 			mouseDown = true;
 			// Stores the press point's offset from the screen centre, so dragging is relative to
 			// where the finger went down.
-			mousePositionDelta = ((float)Input.mousePosition.x / (float)Screen.width) - 0.5f;
+			mousePositionDelta = (Input.mousePosition.x / Screen.width) - 0.5f;
 		} else if (Input.GetMouseButton (0) && mouseDown) {
 		} else if (Input.GetMouseButtonUp (0) && mouseDown) {
 			mouseDown = false;
@@ -193,7 +193,7 @@ public class PlayerController : MonoBehaviour {
 		}
 
 		if (mouseDown) {
-			float posX = ((float)Input.mousePosition.x / (float)Screen.width) - mousePositionDelta;
+			float posX = (Input.mousePosition.x / Screen.width) - mousePositionDelta;
 			float visibleZone = 1.0f;
 			float minX = (1 - visibleZone) / 2;
 			float maxZ = 4;

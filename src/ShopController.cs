@@ -45,8 +45,8 @@ public class ShopController : MonoBehaviour
 
         for (int i = 0; i < balls.Count; i++)
         {
-            GameObject button = Instantiate(shopButtonPrefab) as GameObject;
-            GameObject ball = Instantiate(balls[i]) as GameObject;
+            GameObject button = Instantiate(shopButtonPrefab);
+            GameObject ball = Instantiate(balls[i]);
 
             button.name = balls[i].name;
             button.transform.SetParent(ballsTab.transform.GetChild(0));
@@ -107,7 +107,7 @@ public class ShopController : MonoBehaviour
 
         for (int s = 0; s < separatorPositions.Length; s++)
         {
-            GameObject separator = Instantiate(separatorPrefab) as GameObject;
+            GameObject separator = Instantiate(separatorPrefab);
 
             separator.name = "Separator";
             separator.transform.SetParent(ballsTab.transform.GetChild(0));

@@ -102,7 +102,7 @@ public class StairController : MonoBehaviour
 				ruby.transform.parent = null;
 				ruby.transform.localScale = Vector3.one;
 				// Rubies stay unparented, so they do not follow a moving stair.
-				ruby.transform.position = transform.position + new Vector3(0, GameController.instance.stairHeight, (float)(i * 2));
+				ruby.transform.position = transform.position + new Vector3(0, GameController.instance.stairHeight, i * 2);
 			}
 			//Spikes
 			else if(!empty && Random.value > maxSpikesPercentage - 0.25f * difficultyMult)
@@ -111,7 +111,7 @@ public class StairController : MonoBehaviour
 				usedSpikes.Add(spike);
 				spike.transform.parent = null;
 				spike.transform.localScale = Vector3.one;
-				spike.transform.position = transform.position + new Vector3(0, GameController.instance.stairHeight / 2, (float)(i * 2));
+				spike.transform.position = transform.position + new Vector3(0, GameController.instance.stairHeight / 2, i * 2);
 				spike.transform.parent = transform;
 			}
 		}
