@@ -98,8 +98,7 @@ public class PlayerController : MonoBehaviour {
 		float currentRatio = ((float)Screen.width / Screen.height);
 
 		if (currentRatio < desiredRatioA) {
-			float camFOV = designFOV;
-			float camHalfFOV = (camFOV * Mathf.Deg2Rad) / 2;
+			float camHalfFOV = (designFOV * Mathf.Deg2Rad) / 2;
 			float newCamHalfFOV = 2 * Mathf.Atan (Mathf.Tan(camHalfFOV) * desiredRatioA);
 			cam.fieldOfView = 2 * Mathf.Atan (Mathf.Tan(newCamHalfFOV / 2) / currentRatio) * Mathf.Rad2Deg;
 		} else {

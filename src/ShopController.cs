@@ -126,35 +126,32 @@ public class ShopController : MonoBehaviour
 
     void FixPivot(int type, Mesh mesh)
     {
-        Mesh meshToFix = mesh;
-
         // The offset is the negated bounds center, so adding it recentres the mesh on the origin
         // before it is rotated.
         var offset = FindObjectPivot(mesh.bounds);
-        Vector3[] vertices = meshToFix.vertices;
+        Vector3[] vertices = mesh.vertices;
 
         for (int i = 0; i < vertices.Length; i++)
             vertices[i] = vertices[i] + offset;
 
         var pivot = new Vector3(0,0,0);
-        Quaternion _rot;
-        _rot = new Quaternion();
+        Quaternion rotation = new Quaternion();
 
         if (type == 0)
         {
-            _rot.eulerAngles = new Vector3(-90, 180, -90);
+            rotation.eulerAngles = new Vector3(-90, 180, -90);
         }
         else if (type == 1)
         {
-            _rot.eulerAngles = new Vector3(0, -90, 0);
+            rotation.eulerAngles = new Vector3(0, -90, 0);
         }
 
         for (int i = 0; i < vertices.Length; i++)
-          vertices[i] = _rot * (vertices[i] - pivot) + pivot;
+          vertices[i] = rotation * (vertices[i] - pivot) + pivot;
 
-        meshToFix.vertices = vertices;
-        meshToFix.RecalculateBounds();
-        meshToFix.RecalculateNormals();
+        mesh.vertices = vertices;
+        mesh.RecalculateBounds();
+        mesh.RecalculateNormals();
     }
 
     Vector3 FindObjectPivot(Bounds bounds)

@@ -245,8 +245,6 @@ public class StairController : MonoBehaviour
 		// The delay grows by 0.05 s per unit of distance, so removal ripples outward. An object at
 		// distance 1 has no delay, and one at distance 5 waits 0.2 s.
 		float delay = ((distance - 1) * 0.05f);
-		int dir = 1;
-		delay *= dir;
 		
 		if (type == StairChildObjectType.SPIKE)
 		{
