@@ -1,12 +1,6 @@
 using UnityEngine;
-using System;
 
 public class ScoresController {
-	
-	static Action<bool> fn;
-	static Action<bool> fo;
-	static Action<bool> fp;
-
 
   	public static void Init(){
 		// Activate the Google Play Games platform

@@ -402,8 +402,6 @@ public class UIController : MonoBehaviour
         }
     }
 
-    private static TweenCallback fx;
-
     private void InitColorScheme()
     {
         SwitchNightmode(true);
