@@ -94,12 +94,12 @@ public class PlayerController : MonoBehaviour {
 	/// gives a 36° width, and tan 18° / 0.4615 gives about 70.3° vertical.
 	/// </summary>
 	public void AdjustFOV(){
-		float desiredRatioA = 9f / 16f;
+		float desiredRatio = 9f / 16f;
 		float currentRatio = ((float)Screen.width / Screen.height);
 
-		if (currentRatio < desiredRatioA) {
+		if (currentRatio < desiredRatio) {
 			float camHalfFOV = (designFOV * Mathf.Deg2Rad) / 2;
-			float newCamHalfFOV = 2 * Mathf.Atan (Mathf.Tan(camHalfFOV) * desiredRatioA);
+			float newCamHalfFOV = 2 * Mathf.Atan (Mathf.Tan(camHalfFOV) * desiredRatio);
 			cam.fieldOfView = 2 * Mathf.Atan (Mathf.Tan(newCamHalfFOV / 2) / currentRatio) * Mathf.Rad2Deg;
 		} else {
 			cam.fieldOfView = designFOV;

@@ -247,11 +247,11 @@ public class ShopController : MonoBehaviour
     /// </summary>
     void ClickedOnItem(GameObject button)
     {
-        GameObject actual = selectedButton;
+        GameObject currentButton = selectedButton;
 
-        bool type1 = actual.name.Equals(button.name);
+        bool sameButton = currentButton.name.Equals(button.name);
 
-        if (!type1)//If we click on a different button..
+        if (!sameButton)//If we click on a different button..
         {
             bool obtained = Storage.GetBool(button.name);
 
@@ -324,7 +324,7 @@ public class ShopController : MonoBehaviour
             // ever tinted.
             if (obtained)
             {
-                actual.GetComponent<Image>().color = defaultColor;
+                currentButton.GetComponent<Image>().color = defaultColor;
                 selectedButton = button;
                 Apply(button.name);
                 button.GetComponent<Image>().color = selectedColor;

@@ -199,8 +199,8 @@ public class StairController : MonoBehaviour
 	{
 		// A hit counts when the landing is within 0.5 on z. With a combo of 3 or more, all hazards
 		// and rubies on the stair are also cleared.
-		bool cought = perfect.activeSelf && Mathf.Abs(pos.z - perfect.transform.position.z) < 0.5f;
-		if (cought)
+		bool caught = perfect.activeSelf && Mathf.Abs(pos.z - perfect.transform.position.z) < 0.5f;
+		if (caught)
 		{
 			perfect.SetActive(false);
 			if(GameController.instance.combo >= 3)
@@ -228,7 +228,7 @@ public class StairController : MonoBehaviour
 				ThrowPerfect(false);
 			}
 		}
-		return cought;
+		return caught;
 	}
 
 	public void FlashPerfect (float delay)

@@ -92,8 +92,8 @@ public class UIController : MonoBehaviour
         // Aspect is width over height, compared with 9/16 = 0.5625. A 1080x2340 screen gives about
         // 0.46, so every canvas scaler switches to matching width so layouts do not spill past the
         // sides of narrow screens.
-        float iPadAspect = 9.0f / 16, currentAspect = 1.0f * Screen.width / Screen.height;
-        if (currentAspect < iPadAspect)
+        float desiredAspect = 9.0f / 16, currentAspect = 1.0f * Screen.width / Screen.height;
+        if (currentAspect < desiredAspect)
         {
             GetComponent<CanvasScaler>().matchWidthOrHeight = 0;
             gameplay.GetComponent<CanvasScaler>().matchWidthOrHeight = 0;
