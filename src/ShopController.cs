@@ -341,7 +341,7 @@ public class ShopController : MonoBehaviour
         GameObject item = GetItemPrefabById(id);
         selectedBall = item;
 
-        // The tween only runs when the id matches a prefab, but the id is saved either way.
+        // ApplyBall only runs when the id matches a prefab, but the id is saved either way.
         if (selectedBall)
         {
             GameController.instance.ApplyBall();
