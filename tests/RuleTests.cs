@@ -1,4 +1,4 @@
-// The rules that the jobs rest on: scoring, perfects, revives, game over cadence, challenges and
+// The rules that the features rest on: scoring, perfects, revives, game over cadence, challenges and
 // storage, each checked where a fault would change what the player gets.
 using System;
 using System.Collections.Generic;

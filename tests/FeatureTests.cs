@@ -1,11 +1,11 @@
-// One test for each job of ../shared/JOBS.md, driven through the example's scene as a player does.
+// One test for each thing the game offers, driven through the example's scene as a player does.
 using System.Linq;
 using Heyzap;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class JobTests : Play
+public class FeatureTests : Play
 {
     /// <summary>With seed 1 the first stair has a spike in the middle: a run left alone lands once
     /// (score 1) and dies on it.</summary>
@@ -17,7 +17,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job01_LaunchWaitsForThePreloaderThenShowsTheMenu()
+    public void LaunchWaitsForThePreloaderThenShowsTheMenu()
     {
         PlayerPrefs.SetInt("bestScore", 42);
         PlayerPrefs.SetInt("rubies", 250);
@@ -52,7 +52,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job02_PlayRunsTheBallUpTheStairsScoringEachLanding()
+    public void PlayRunsTheBallUpTheStairsScoringEachLanding()
     {
         Launch();
         Click("PlayButton");
@@ -68,7 +68,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job03_DraggingSteersTheBallSidewaysAndReversedInTheReverseChallenge()
+    public void DraggingSteersTheBallSidewaysAndReversedInTheReverseChallenge()
     {
         Launch();
         Click("PlayButton");
@@ -94,7 +94,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job04_PerfectsRaiseTheComboRepaintAndClearSpikesAndRubies()
+    public void PerfectsRaiseTheComboRepaintAndClearSpikesAndRubies()
     {
         Launch();
         Click("PlayButton");
@@ -110,7 +110,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job05_ASpikeOrTheStairsEdgeEndsTheRun()
+    public void ASpikeOrTheStairsEdgeEndsTheRun()
     {
         Launch();
         Color dead = Game.player.deadColor;
@@ -142,7 +142,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job06_TheRevivePanelCountsDownAndAVideoRevives()
+    public void TheRevivePanelCountsDownAndAVideoRevives()
     {
         PlayerPrefs.SetInt("bestScore", 1);
         Scene.Load();
@@ -168,7 +168,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job07_GameOverSavesTheBestAndReportsIt()
+    public void GameOverSavesTheBestAndReportsIt()
     {
         Launch();
         DieOnFirstStair();
@@ -185,7 +185,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job08_RestartGoesBackToTheMenuWithFreshStairs()
+    public void RestartGoesBackToTheMenuWithFreshStairs()
     {
         Launch();
         Color first = Game.colors[0];
@@ -201,7 +201,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job09_AVideoGivesTwentyRubiesAndAFailedOneShakesTheButtons()
+    public void AVideoGivesTwentyRubiesAndAFailedOneShakesTheButtons()
     {
         Launch();
         DieOnFirstStair();
@@ -235,7 +235,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job10_TheShopSellsAndEquipsBalls()
+    public void TheShopSellsAndEquipsBalls()
     {
         Launch();
         Click("ShopButton");
@@ -270,7 +270,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job11_ASocialBallOpensItsPageAndUnlocks()
+    public void ASocialBallOpensItsPageAndUnlocks()
     {
         Launch();
         Click("ShopButton");
@@ -281,7 +281,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job12_AChallengeBallCanBeTriedForOneRun()
+    public void AChallengeBallCanBeTriedForOneRun()
     {
         Launch();
         Mesh ballMesh = Game.player.GetComponent<MeshFilter>().sharedMesh;
@@ -303,7 +303,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job13_AChallengeRunsToItsFinishAndPaysOnce()
+    public void AChallengeRunsToItsFinishAndPaysOnce()
     {
         UnityEngine.Random.InitState(4);
         Scene.Load();
@@ -339,7 +339,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job14_SettingsToggleSoundVibrationAndNightMode()
+    public void SettingsToggleSoundVibrationAndNightMode()
     {
         Launch();
         Click("SettingsButton");
@@ -369,7 +369,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job15_TheLeaderboardOpensWhenSignedInElseSignInStarts()
+    public void TheLeaderboardOpensWhenSignedInElseSignInStarts()
     {
         System.Environment.SetEnvironmentVariable("PLAY_GAMES_SIGNIN", "refused");
         Launch();
@@ -388,7 +388,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job16_TheSocialButtonOpensThePageOfItsIcon()
+    public void TheSocialButtonOpensThePageOfItsIcon()
     {
         Launch();
         DieOnFirstStair();
@@ -405,7 +405,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job17_StorageIsReadBackOnTheNextLaunch()
+    public void StorageIsReadBackOnTheNextLaunch()
     {
         Launch();
         Click("SettingsButton");
