@@ -95,7 +95,7 @@ public class ChallengesController : MonoBehaviour
                 newButton.transform.SetParent(container.transform);
                 // Three buttons per row, 200 apart: column x is -200, 0 or 200, and each row drops
                 // by 200 (button 7 sits at x -200, two rows down).
-                newButton.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-separatorHeight + 1f * separatorHeight * (i % 3), currentY - 1f*separatorHeight * (i / 3), 0);
+                newButton.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-separatorHeight + separatorHeight * (i % 3), currentY - separatorHeight * (i / 3), 0);
                 int buttonNumber = i + 1;
                 // Captured into locals so each listener keeps its own category and number rather
                 // than the loop variables.
