@@ -64,7 +64,7 @@ public static class Program
             if (!stair.activeSelf) continue;
             StairController controller = stair.GetComponent<StairController>();
             float x = stair.transform.position.x;
-            string spikes = string.Join(" ", stair.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.CompareTag("Die")).Select(t => $"{t.position.z:0.#}"));
+            string spikes = string.Join(" ", Scene.Spikes(stair.transform).Select(t => $"{t.position.z:0.#}"));
             string rubies = string.Join(" ", Host.Active<BoxCollider>().Where(c => c.CompareTag("Score") && Math.Abs(c.transform.position.x - x) < 0.5f).Select(c => $"{c.transform.position.z:0.#}"));
             string perfect = controller.perfect.activeSelf ? $"{controller.perfect.transform.position.z:0.#}" : "-";
             Console.WriteLine($"stair at x {x:0.#}: perfect z {perfect}, spikes z {(spikes == "" ? "-" : spikes)}, rubies z {(rubies == "" ? "-" : rubies)}{(controller.IsFinish() ? ", finish" : "")}");

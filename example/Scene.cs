@@ -3,6 +3,7 @@
 // meshes, plain colours, empty sprites and sounds that are only names).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -17,6 +18,10 @@ public static class Scene
         Build();
         Host.Load();
     }
+
+    /// <summary>The spikes standing on a stair: its active children tagged "Die".</summary>
+    public static IEnumerable<Transform> Spikes(Transform stair) =>
+        stair.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.CompareTag("Die"));
 
     static void Build()
     {

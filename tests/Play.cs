@@ -68,8 +68,7 @@ public abstract class Play : IDisposable
         float left = Mathf.Pow(1 - Ease, Mathf.Max(1, frames));
         System.Func<float, float, bool> reaches = (z, margin) =>
             z - margin < Edge + (ball.z - Edge) * left && z + margin > -Edge + (ball.z + Edge) * left;
-        var spikes = stair.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.CompareTag("Die"))
-            .Select(c => c.position.z).ToList();
+        var spikes = Scene.Spikes(stair).Select(c => c.position.z).ToList();
         if (onSpike && spikes.Count > 0)
             return spikes.OrderBy(spike => Mathf.Abs(spike - ball.z)).First();
         GameObject perfect = stair.GetComponent<StairController>().perfect;

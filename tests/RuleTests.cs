@@ -19,8 +19,6 @@ public class RuleTests : Play
         Game.Score();
     }
 
-    static IEnumerable<Transform> Spikes(GameObject stair) => stair.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.CompareTag("Die"));
-
     static void GameOver()
     {
         Game.UI.GameplayToGameover(false);
@@ -75,8 +73,8 @@ public class RuleTests : Play
         Launch();
         Game.playing = true;
         GameObject first = Game.stairToCheck, second = Game.stairs[4];
-        Assert.Equal(2, Spikes(first).Count());
-        Assert.Equal(3, Spikes(second).Count());
+        Assert.Equal(2, Scene.Spikes(first.transform).Count());
+        Assert.Equal(3, Scene.Spikes(second.transform).Count());
         Game.combo = 2;
         Land(PerfectZ);
         Game.combo = 3;
@@ -84,8 +82,8 @@ public class RuleTests : Play
         Game.playing = false;
         Assert.Equal(4 + 5, Game.score);
         Host.Frames(60);
-        Assert.All(Spikes(first), s => Assert.Equal(0.5f, s.localPosition.y));
-        Assert.All(Spikes(second), s => Assert.Equal(-1f, s.localPosition.y));
+        Assert.All(Scene.Spikes(first.transform), s => Assert.Equal(0.5f, s.localPosition.y));
+        Assert.All(Scene.Spikes(second.transform), s => Assert.Equal(-1f, s.localPosition.y));
         Assert.Equal(4 + 5 + 3, Game.score);
     }
 
